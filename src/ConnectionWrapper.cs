@@ -14,7 +14,7 @@ namespace new_rec_Send_Gui
         private readonly IntPtr instance;
 
         [DllImport(DLLPATH, CallingConvention = CallingConvention.Cdecl)]
-        private static extern IntPtr ml_cnxn_createInstance(CONNECTIONTYPE conType);
+        private static extern IntPtr ml_cnxn_createInstance(CNXNAPI_CONNECTIONTYPE conType);
 
         [DllImport(DLLPATH, CallingConvention = CallingConvention.Cdecl)]
         private static extern void ml_cnxn_destroyInstance(IntPtr instance);
@@ -43,7 +43,7 @@ namespace new_rec_Send_Gui
         private static extern CONNECTIONSTATUS ml_cnxn_get_all_devices_SRL([Out] CNX_SerialDevieInfo[] devices, ref int nDevices);
 
         [DllImport(DLLPATH, CallingConvention = CallingConvention.Cdecl)]
-        private static extern CONNECTIONSTATUS ml_cnxn_get_all_devices_USB([Out] CNX_UsbDevieInfo[] devices, ref int nDevices);
+        private static extern CONNECTIONSTATUS ml_cnxn_get_all_devices_USB([Out] UsbDevieInfo[] devices, ref int nDevices);
 
         /// <summary>
         /// Timeout passed to every Send and Receive; it starts at 5000 and changes only when
@@ -51,7 +51,7 @@ namespace new_rec_Send_Gui
         /// </summary>
         private int timeout = 5000;
 
-        public ConnectionWrapper(CONNECTIONTYPE conType)
+        public ConnectionWrapper(CNXNAPI_CONNECTIONTYPE conType)
         {
             instance = ml_cnxn_createInstance(conType);
         }
@@ -104,7 +104,7 @@ namespace new_rec_Send_Gui
             return ml_cnxn_get_all_devices_SRL(mldevices, ref nDevices);
         }
 
-        public static CONNECTIONSTATUS Get_all_devices_USB(CNX_UsbDevieInfo[] mldevices, ref int nDevices)
+        public static CONNECTIONSTATUS Get_all_devices_USB(UsbDevieInfo[] mldevices, ref int nDevices)
         {
             return ml_cnxn_get_all_devices_USB(mldevices, ref nDevices);
         }
