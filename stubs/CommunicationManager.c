@@ -1,7 +1,8 @@
 /*
  * Stand-in for the board maker's native library CommunicationManager.dll and the FPGA boards
  * behind it, so the program runs without either. It exports only the functions that
- * CommunicationWrapper.cs imports. The boards come from the text file
+ * CommunicationWrapper.cs and ConnectionWrapper.cs import, the ml_cnxn_ ones running through
+ * the mlcommunication_ ones. The boards come from the text file
  * that COMMUNICATIONMANAGER_BOARDS names, one "name,vid,pid,port,ip" a line (vid and pid in hex),
  * and keep their state for the life of the process; no network address is ever dialled.
  * Build: gcc -shared -fPIC -o CommunicationManager.dll CommunicationManager.c
@@ -329,4 +330,59 @@ int mlcommunication_startBootloader(Instance *in)
         return CNXNAPI_CONNECTION_ERROR;
     in->board->bootloader = 1;
     return CNXNAPI_NO_ERROR;
+}
+
+static int connection_status(int status)
+{
+    return status == CNXNAPI_NO_ERROR ? CONNECTION_SUCCESS : CONNECTION_FAILED;
+}
+
+Instance *ml_cnxn_createInstance(int conType)
+{
+    return mlcommunication_createInstance(0, conType);
+}
+
+void ml_cnxn_destroyInstance(Instance *in)
+{
+    mlcommunication_destroyInstance(in);
+}
+
+/* USB: param is "vid,pid,timeout" in decimal and port the board's port; Ethernet: param is the
+ * board's IP and port a TCP port, never dialled. */
+int ml_cnxn_openConnection(Instance *in, const char *param, int port)
+{
+    int vid = 0, pid = 0, timeout = 0;
+    int fields = sscanf(param, "%d,%d,%d", &vid, &pid, &timeout);
+    return connection_status(open_board(in, param, fields, port, vid, pid));
+}
+
+int ml_cnxn_closeConnection(Instance *in)
+{
+    return connection_status(mlcommunication_closeConnection(in));
+}
+
+int ml_cnxn_send(Instance *in, const unsigned char *data, int dataLength, int timeout)
+{
+    return connection_status(mlcommunication_send(in, data, dataLength, timeout));
+}
+
+int ml_cnxn_receive(Instance *in, unsigned char *data, int dataLength, int timeout, int *receiveLength)
+{
+    return connection_status(mlcommunication_receive(in, data, dataLength, timeout, receiveLength));
+}
+
+int ml_cnxn_get_all_devices_USB(UsbDevieInfo *devices, int *nDevices)
+{
+    return connection_status(mlcommunication_getAllUsbDevices(devices, nDevices));
+}
+
+int ml_cnxn_get_all_devices_SRL(CNX_SerialDevieInfo *devices, int *nDevices)
+{
+    load_boards();
+    for (int i = 0; i < boardCount; i++) {
+        memcpy(devices[i].deviceName, boards[i].usb.deviceName, sizeof devices[i].deviceName);
+        devices[i].port = boards[i].usb.port;
+    }
+    *nDevices = boardCount;
+    return CONNECTION_SUCCESS;
 }

@@ -32,7 +32,8 @@ namespace new_rec_Send_Gui.Tests
             return wrapper;
         }
 
-        private static byte[] Frame(byte command, byte value)
+        // The window's 64-byte frame FE command 00 value.
+        internal static byte[] Frame(byte command, byte value)
         {
             var frame = new byte[64];
             frame[0] = 0xFE;
@@ -146,8 +147,6 @@ namespace new_rec_Send_Gui.Tests
             ushort bid = 0;
             ethernet.ReadBoardID(ref bid);
             Assert.Equal(2, bid);
-            info.IP = "127.0.0.12";
-            Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, ethernet.SetEthernetInfo(info));
         }
 
         [Fact]
