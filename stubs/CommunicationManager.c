@@ -2,9 +2,9 @@
  * Stand-in for the board maker's native library CommunicationManager.dll and the FPGA boards
  * behind it, so the program runs without either. It exports only the functions that
  * CommunicationWrapper.cs and ConnectionWrapper.cs import, the ml_cnxn_ ones running through
- * the mlcommunication_ ones. The boards come from the text file
- * that COMMUNICATIONMANAGER_BOARDS names, one "name,vid,pid,port,ip" a line (vid and pid in hex),
- * and keep their state for the life of the process; no network address is ever dialled.
+ * the mlcommunication_ ones. The boards come from the text file that COMMUNICATIONMANAGER_BOARDS
+ * names, one "name,vid,pid,port,ip" a line (vid and pid in hex), and keep their state for the
+ * life of the process; no network address is ever dialled.
  * Build: gcc -shared -fPIC -o CommunicationManager.dll CommunicationManager.c
  */
 #include <stdint.h>
@@ -59,12 +59,13 @@ static int boardCount = -1;
 static void load_boards(void)
 {
     const char *path = getenv("COMMUNICATIONMANAGER_BOARDS");
-    FILE *file = path ? fopen(path, "r") : NULL;
+    FILE *file;
     char text[256];
     uint16_t line = 0;
     if (boardCount >= 0)
         return;
     boardCount = 0;
+    file = path ? fopen(path, "r") : NULL;
     while (file && boardCount < MAX_BOARDS && fgets(text, sizeof text, file)) {
         Board *b = &boards[boardCount];
         line++;
