@@ -1,7 +1,7 @@
 /*
  * Drives the window: Scan lists USB boards on a worker thread, and selecting one re-enumerates,
  * stores that board in selectedDevice and enables the two action buttons. Send and Receive each
- * open their own native connection to that board, write a 64-byte command and close again. The
+ * open their own native connection to that board, write a 64-byte command, close and release it. The
  * combo box choice is encoded as 0x01 for 100 and 0x02 for 1000, and Receive decodes the board's
  * reply byte back the same way.
  */
@@ -107,6 +107,7 @@ namespace new_rec_Send_Gui
             if (status != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
                 OutputTextBox.Text = $"Failed to open connection. Status: {status}";
+                CommunicationWrapper.mlcommunication_destroyInstance(instance);
                 return;
             }
 
@@ -131,9 +132,10 @@ namespace new_rec_Send_Gui
                 OutputTextBox.Text = "Send buffer successful.";
             }
 
-            // Reached on both send outcomes, so the connection is closed whether or not the send
-            // succeeded.
+            // Reached on both send outcomes, so the connection is closed and the instance released
+            // whether or not the send succeeded.
             CommunicationWrapper.mlcommunication_closeConnection(instance);
+            CommunicationWrapper.mlcommunication_destroyInstance(instance);
         }
 
         private void ReceiveButton_Click(object sender, RoutedEventArgs e)
@@ -150,6 +152,7 @@ namespace new_rec_Send_Gui
             if (status != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
                 OutputTextBox.Text = $"Failed to open connection. Status: {status}";
+                CommunicationWrapper.mlcommunication_destroyInstance(instance);
                 return;
             }
 
@@ -205,6 +208,7 @@ namespace new_rec_Send_Gui
             }
 
             CommunicationWrapper.mlcommunication_closeConnection(instance);
+            CommunicationWrapper.mlcommunication_destroyInstance(instance);
         }
     }
 }
