@@ -61,6 +61,7 @@ namespace new_rec_Send_Gui.Tests
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, IP));
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_send(instance, Frame(0x00, 0x02), 64, 1000));
             CommunicationWrapper.mlcommunication_closeConnection(instance);
+            CommunicationWrapper.mlcommunication_destroyInstance(instance);
 
             instance = CommunicationWrapper.mlcommunication_createInstance(CNXNAPI_COMMUNICATIONTYPE.CNXNAPI_LEG_FPGA, CNXNAPI_CONNECTIONTYPE.CNXNAPI_USB_CONNECTION);
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, IP));
@@ -71,6 +72,7 @@ namespace new_rec_Send_Gui.Tests
             Assert.Equal(64, receiveLength);
             Assert.Equal(0x02, receiveBuffer[0]);
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_closeConnection(instance));
+            CommunicationWrapper.mlcommunication_destroyInstance(instance);
         }
 
         [Fact]
