@@ -101,8 +101,8 @@ namespace new_rec_Send_Gui
             var instance = CommunicationWrapper.mlcommunication_createInstance(CNXNAPI_COMMUNICATIONTYPE.CNXNAPI_LEG_FPGA, CNXNAPI_CONNECTIONTYPE.CNXNAPI_USB_CONNECTION);
             // Unlike the X4 display, these fields use default formatting, so e.g. port 3, VID 1027
             // and PID 24577 give "3,1027,24577".
-            var IP = $"{selectedDevice.port},{selectedDevice.v_id},{selectedDevice.p_id}";
-            var status = CommunicationWrapper.mlcommunication_openConnection(instance, IP);
+            var connectionString = $"{selectedDevice.port},{selectedDevice.v_id},{selectedDevice.p_id}";
+            var status = CommunicationWrapper.mlcommunication_openConnection(instance, connectionString);
 
             if (status != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
@@ -121,11 +121,11 @@ namespace new_rec_Send_Gui
             // 0x01.
             sendBuffer[3] = (ValueComboBox.SelectedItem as ComboBoxItem)?.Content.ToString() == "1000" ? (byte)0x02 : (byte)0x01; //1000 is 2, 100 is 1, we check for 1000, if not it's default which is 100
 
-            var status2 = CommunicationWrapper.mlcommunication_send(instance, sendBuffer, sendBuffer.Length, 1000);
+            var sendStatus = CommunicationWrapper.mlcommunication_send(instance, sendBuffer, sendBuffer.Length, 1000);
 
-            if (status2 != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
+            if (sendStatus != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
-                OutputTextBox.Text = $"Send buffer failed. Status: {status2}";
+                OutputTextBox.Text = $"Send buffer failed. Status: {sendStatus}";
             }
             else
             {
@@ -146,8 +146,8 @@ namespace new_rec_Send_Gui
             }
 
             var instance = CommunicationWrapper.mlcommunication_createInstance(CNXNAPI_COMMUNICATIONTYPE.CNXNAPI_LEG_FPGA, CNXNAPI_CONNECTIONTYPE.CNXNAPI_USB_CONNECTION);
-            var IP = $"{selectedDevice.port},{selectedDevice.v_id},{selectedDevice.p_id}";
-            var status = CommunicationWrapper.mlcommunication_openConnection(instance, IP);
+            var connectionString = $"{selectedDevice.port},{selectedDevice.v_id},{selectedDevice.p_id}";
+            var status = CommunicationWrapper.mlcommunication_openConnection(instance, connectionString);
 
             if (status != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
@@ -163,11 +163,11 @@ namespace new_rec_Send_Gui
             sendBuffer[2] = 0x00;
             sendBuffer[3] = (ValueComboBox.SelectedItem as ComboBoxItem)?.Content.ToString() == "1000" ? (byte)0x02 : (byte)0x01;
 
-            var status2 = CommunicationWrapper.mlcommunication_send(instance, sendBuffer, sendBuffer.Length, 1000);
+            var sendStatus = CommunicationWrapper.mlcommunication_send(instance, sendBuffer, sendBuffer.Length, 1000);
 
-            if (status2 != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
+            if (sendStatus != CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
-                OutputTextBox.Text = $"Send buffer failed. Status: {status2}";
+                OutputTextBox.Text = $"Send buffer failed. Status: {sendStatus}";
             }
             else
             {
@@ -178,9 +178,9 @@ namespace new_rec_Send_Gui
             byte[] receiveBuffer = new byte[64];
             int receiveLength = 0;
             // Waits with a timeout of 5, while the send above uses 1000.
-            var status3 = CommunicationWrapper.mlcommunication_receive(instance, receiveBuffer, receiveBuffer.Length, 5, ref receiveLength);
+            var receiveStatus = CommunicationWrapper.mlcommunication_receive(instance, receiveBuffer, receiveBuffer.Length, 5, ref receiveLength);
 
-            if (status3 == CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
+            if (receiveStatus == CNXNAPI_STATUS.CNXNAPI_NO_ERROR)
             {
                 // Only the first reply byte is decoded, with the same 0x01 and 0x02 encoding the
                 // handlers send; any other value is shown as its decimal number, e.g. 7 shows "7".
