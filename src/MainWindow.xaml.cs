@@ -26,9 +26,8 @@ namespace new_rec_Send_Gui
         {
             InitializeComponent();
             
-            System.Reflection.AssemblyName assemblyInfo = System.Reflection.Assembly.GetExecutingAssembly().GetName();
             // Appends the executing assembly's four-part version to the title set in XAML.
-            Title += $" v{assemblyInfo.Version}";
+            Title += $" v{System.Reflection.Assembly.GetExecutingAssembly().GetName().Version}";
         }
 
         private async void ScanButton_Click(object sender, RoutedEventArgs e)
@@ -204,7 +203,7 @@ namespace new_rec_Send_Gui
             }
             else
             {
-                OutputTextBox.Text = $"Receive buffer failed.";
+                OutputTextBox.Text = "Receive buffer failed.";
             }
 
             CommunicationWrapper.mlcommunication_closeConnection(instance);
