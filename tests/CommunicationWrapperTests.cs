@@ -56,15 +56,15 @@ namespace new_rec_Send_Gui.Tests
         [Fact]
         public void SendThenReceiveAsTheWindowDoes()
         {
-            var IP = UsbText(Board(0));
+            var connectionString = UsbText(Board(0));
             var instance = CommunicationWrapper.mlcommunication_createInstance(CNXNAPI_COMMUNICATIONTYPE.CNXNAPI_LEG_FPGA, CNXNAPI_CONNECTIONTYPE.CNXNAPI_USB_CONNECTION);
-            Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, IP));
+            Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, connectionString));
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_send(instance, Frame(0x00, 0x02), 64, 1000));
             CommunicationWrapper.mlcommunication_closeConnection(instance);
             CommunicationWrapper.mlcommunication_destroyInstance(instance);
 
             instance = CommunicationWrapper.mlcommunication_createInstance(CNXNAPI_COMMUNICATIONTYPE.CNXNAPI_LEG_FPGA, CNXNAPI_CONNECTIONTYPE.CNXNAPI_USB_CONNECTION);
-            Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, IP));
+            Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_openConnection(instance, connectionString));
             Assert.Equal(CNXNAPI_STATUS.CNXNAPI_NO_ERROR, CommunicationWrapper.mlcommunication_send(instance, Frame(0x01, 0x01), 64, 1000));
             var receiveBuffer = new byte[64];
             int receiveLength = 0;
